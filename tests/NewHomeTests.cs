@@ -25,13 +25,14 @@ namespace ProjectJigoku.Tests {
 		public Timetable () {
 			var listener = new TcpListener (IPAddress.Loopback, 0);
 			listener.Start ();
-			var url = $"http://127.0.0.1:{((IPEndPoint) listener.LocalEndpoint).Port}";
+			var port = ((IPEndPoint) listener.LocalEndpoint).Port;
+			var url = $"http://127.0.0.1:{port}";
 			listener.Stop ();
 			server = Process.Start (new ProcessStartInfo ("dotnet", $"timetable.dll --urls {url} --Logging:LogLevel:Default=Warning") { WorkingDirectory = AppContext.BaseDirectory });
 			Environment.SetEnvironmentVariable ("http_proxy", url);
 			for (var tries = 0; ; tries++) {
 				try {
-					new TcpClient ().Connect (new Uri (url).Host, new Uri (url).Port);
+					new TcpClient ("127.0.0.1", port).Dispose ();
 					return;
 				} catch (SocketException) when (tries < 300) {
 					Thread.Sleep (100);

@@ -59,6 +59,7 @@ namespace Android.Views {
 			if (id != null)
 				view.Id = context.Resources.Id (id.Substring (id.IndexOf ('/') + 1));
 			var text = (string) element.Attribute (android + "text");
+			// Android's escapes in resource text, such as \? for a text that starts with ?.
 			if (text != null)
 				((TextView) view).Text = Regex.Replace (text, @"\\(.)", "$1");
 			foreach (var child in element.Elements ())
