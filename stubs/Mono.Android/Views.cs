@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Android.Content;
+using Android.Content.Res;
 using Android.Widget;
 
 namespace Android.Views {
@@ -46,24 +47,25 @@ namespace Android.Views {
 
 		// A new view tree from the layout file, one view for each element.
 		public View Inflate (int resource, ViewGroup root, bool attachToRoot) {
-			var view = Build (context.Resources.GetLayout (resource));
+			var resources = context.Resources;
+			var view = Build (resources, resources.GetLayout (resource));
 			if (root == null || !attachToRoot)
 				return view;
 			root.AddView (view);
 			return root;
 		}
 
-		View Build (XElement element) {
+		View Build (Resources resources, XElement element) {
 			var view = (View) Activator.CreateInstance (typeof (View).Assembly.GetType ("Android.Widget." + element.Name.LocalName, true));
 			var id = (string) element.Attribute (android + "id");
 			if (id != null)
-				view.Id = context.Resources.Id (id.Substring (id.IndexOf ('/') + 1));
+				view.Id = resources.Id (id.Substring (id.IndexOf ('/') + 1));
 			var text = (string) element.Attribute (android + "text");
 			// Android's escapes in resource text, such as \? for a text that starts with ?.
 			if (text != null)
 				((TextView) view).Text = Regex.Replace (text, @"\\(.)", "$1");
 			foreach (var child in element.Elements ())
-				((ViewGroup) view).AddView (Build (child));
+				((ViewGroup) view).AddView (Build (resources, child));
 			return view;
 		}
 	}
