@@ -248,6 +248,7 @@ namespace ProjectJigoku
 			netclass netclass = new netclass();
 			if(netclass.returnFF().Count != 0){
 				netclass.deleter();
+				listBus.Adapter = null;
 			}
 			selector.Visibility = ViewStates.Visible;
 			textto.Text = "入力で検索";
@@ -369,14 +370,21 @@ namespace ProjectJigoku
 			optionSelector = place.apu_dist (departSpin.SelectedItemPosition);
 
 			// The download runs on a worker thread, and the adapter and labels are set in a
-			// continuation on the UI context. The dialog is hidden in a second continuation, which
-			// runs even if the first one faults, so the dialog always closes.
+			// continuation on the UI context; a failed download drops what it left and shows the
+			// error toast. The dialog is dismissed in a second continuation, which runs even if the
+			// first one faults, so the dialog always closes.
 			progress = ProgressDialog.Show (this, "お待ちください", "読み込み中", true);
 			Task.Factory.StartNew(() => {worker.getRawData(dayType, fromPlace, toPlace, timeSelector, optionSelector);
-			}).ContinueWith(t =>{listBus.Adapter = new Adapter(this, worker.returnFF()); 
+			}).ContinueWith(t =>{if (t.IsFaulted){
+					worker.deleter();
+					worker.returnBD().Clear();
+					Toast.MakeText (this, "エラー", ToastLength.Short).Show ();
+					return;
+				}
+				listBus.Adapter = new Adapter(this, worker.returnFF()); 
 				textOperator();
 			}, TaskScheduler.FromCurrentSynchronizationContext()).ContinueWith(t=> {
-				if (progress != null){progress.Hide();};
+				if (progress != null){progress.Dismiss();};
 			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 	}

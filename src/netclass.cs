@@ -92,9 +92,18 @@ namespace ProjectJigoku
 				knife = garbaman.Substring (0, lastline);
 			}
 			string[] knifeSharpening = garbaman.Split ('$');
-			string[] stopGroup = knifeSharpening [1].Split('?');
+			string[] stopGroup = (knifeSharpening.Length > 1 ? knifeSharpening [1] : string.Empty).Split('?');
 			List<string> stopGroup2 = System.Linq.Enumerable.ToList (stopGroup); // cast string[] to List<string>
 			stopGroup2.RemoveAt (stopGroup2.Count - 1);
+			string regexPP1 = Regex.Replace (placeF, @"[\d-]", "");
+			string regexPP2 = Regex.Replace (placeT, @"[\d-]", "");
+			basicData.Add(Regex.Replace (regexPP1, "_", ""));
+			basicData.Add(Regex.Replace (regexPP2, "_", ""));
+			if (school == "w") {
+				basicData.Add ("登");
+			} else {
+				basicData.Add ("休");
+			}
 			List<busprop> formation = new List<busprop> ();
 			foreach (string loader135 in stopGroup2) {
 				string[] crumbs = loader135.Split ('-');
@@ -102,15 +111,6 @@ namespace ProjectJigoku
 				string Tinance = crumbs [2];
 				formation.Add (new busprop (){ BusLine = crumbs [0], fromWhen = finance, toWhen = Tinance });
 				List<string> formatData = new List<string> ();
-				string regexPP1 = Regex.Replace (placeF, @"[\d-]", "");
-				string regexPP2 = Regex.Replace (placeT, @"[\d-]", "");
-				basicData.Add(Regex.Replace (regexPP1, "_", ""));
-				basicData.Add(Regex.Replace (regexPP2, "_", ""));
-				if (school == "w") {
-					basicData.Add ("登");
-				} else {
-					basicData.Add ("休");
-				}
 				foreach (busprop obj in formation) {
 					int houseSwap = Convert.ToInt32(Regex.Replace(obj.BusLine, @"[^0-9]", string.Empty));
 					formatData.Add (string.Format ("ルート {0} | {1} から {2} に到着",houseSwap.ToString(),obj.fromWhen,obj.toWhen));
@@ -121,7 +121,7 @@ namespace ProjectJigoku
 
 		/// <summary>
 		/// Posts the form and appends rows to finalFormation without clearing it first; callers
-		/// clear it beforehand. Section 1 of the "$" split holds the rows.
+		/// clear it beforehand. Section 1 of the "$" split holds the rows; a page without it has none.
 		/// </summary>
 		public void getRawData(string school, string placeF, string placeT, string whattime, string depart){
 			string output = string.Empty;
@@ -143,7 +143,7 @@ namespace ProjectJigoku
 				output = knife.Substring (0, lastline);
 			}
 			string[] knifeSharpening = knife.Split ('$');
-			string[] stopGroup = knifeSharpening [1].Split('?');
+			string[] stopGroup = (knifeSharpening.Length > 1 ? knifeSharpening [1] : string.Empty).Split('?');
 			List<string> stopGroup2 = System.Linq.Enumerable.ToList (stopGroup); // cast string[] to List<string>
 			// Drops the last "?" piece, which follows the final row.
 			stopGroup2.RemoveAt (stopGroup2.Count - 1);

@@ -90,6 +90,22 @@ namespace ProjectJigoku.Tests {
 			Assert.Equal (10, list.Adapter.Count);
 			Assert.Equal (new [] { "12", "7:10", "8:16" }, Row (list, 0));
 			Assert.Equal (new [] { "12", "10:10", "11:16" }, Row (list, 9));
+
+			// Without network the search ends in the error toast, with the form still open and no rows.
+			var proxy = WebRequest.DefaultWebProxy;
+			var closed = new TcpListener (IPAddress.Loopback, 0);
+			closed.Start ();
+			WebRequest.DefaultWebProxy = new WebProxy ($"http://127.0.0.1:{((IPEndPoint) closed.LocalEndpoint).Port}");
+			closed.Stop ();
+			var before = Toast.Last;
+			try {
+				activity = Search (0, 0, 44, 2, 0);
+			} finally {
+				WebRequest.DefaultWebProxy = proxy;
+			}
+			Assert.NotSame (before, Toast.Last);
+			Assert.Equal ("エラー", Toast.Last.Text);
+			Assert.Equal ("|入力で検索|||?", Header (activity));
 		}
 
 		[Fact]
@@ -108,6 +124,7 @@ namespace ProjectJigoku.Tests {
 			Assert.Equal (ViewStates.Visible, activity.FindViewById<View> (Id.selector).Visibility);
 			Assert.Equal ("|入力で検索|||?", Header (activity));
 			Assert.Empty (new netclass ().returnFF ());
+			Assert.Equal (0, activity.FindViewById<ListView> (Id.listcontent).Adapter?.Count ?? 0);
 		}
 
 		[Fact]

@@ -46,7 +46,7 @@ namespace Android.App {
 			Last = this;
 		}
 
-		public void Hide () => IsShowing = false;
+		public void Dismiss () => IsShowing = false;
 	}
 
 	public class AlertDialog : Dialog {
@@ -70,7 +70,7 @@ namespace Android.App {
 		void SetButton (int which, string text, EventHandler<DialogClickEventArgs> handler) {
 			var button = new Button { Text = text };
 			button.Click += (sender, e) => {
-				Hide ();
+				Dismiss ();
 				handler (this, new DialogClickEventArgs (which));
 			};
 			buttons [which] = button;
