@@ -91,7 +91,7 @@ namespace ProjectJigoku.Tests {
 			Assert.Equal (new [] { "12", "7:10", "8:16" }, Row (list, 0));
 			Assert.Equal (new [] { "12", "10:10", "11:16" }, Row (list, 9));
 
-			// Without network the search ends in the error toast, with the form still open and no rows.
+			// Without network the search ends in the error toast, and the header keeps its empty labels.
 			var proxy = WebRequest.DefaultWebProxy;
 			var closed = new TcpListener (IPAddress.Loopback, 0);
 			closed.Start ();
