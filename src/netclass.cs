@@ -29,13 +29,12 @@ namespace ProjectJigoku
 		/// FormatException on it.
 		/// </summary>
 		public List<Tuple<string,string,string>> returnFF(){
-			List<Tuple<string,string,string>> yyy = new List<Tuple<string, string, string>> ();
-			int lengthformation = yyy.Count;
+			List<Tuple<string,string,string>> rows = new List<Tuple<string, string, string>> ();
 			foreach (busprop item in finalFormation){
-				int counter = Convert.ToInt32(Regex.Replace(item.BusLine, @"[^0-9]", string.Empty));
-				yyy.Add (new Tuple<string, string, string>(counter.ToString(), item.fromWhen, item.toWhen));
+				int routeNumber = Convert.ToInt32(Regex.Replace(item.BusLine, @"[^0-9]", string.Empty));
+				rows.Add (new Tuple<string, string, string>(routeNumber.ToString(), item.fromWhen, item.toWhen));
 			}
-			return yyy;
+			return rows;
 		}
 
 		public void deleter(){
@@ -53,28 +52,28 @@ namespace ProjectJigoku
 		/// adjacent blanks vanish.
 		/// </summary>
 		public string garbageTagTrimmer(string source){
-			string whoopty1 = Regex.Replace(source, "\n", string.Empty);
-			string whoopty2 = Regex.Replace(whoopty1, "&nbsp;", "-");
+			string flattened = Regex.Replace(source, "\n", string.Empty);
+			flattened = Regex.Replace(flattened, "&nbsp;", "-");
 
-			string whoopty3 = Regex.Replace(whoopty2, "<font color=#FF0000>", string.Empty);
-			string whoopty4 = Regex.Replace(whoopty3, "<font color=#FF00FF>", string.Empty);
-			string whoopty5 = Regex.Replace(whoopty4, "<font color=#00FF00>\u0091", string.Empty);
-			string whoopty6 = Regex.Replace(whoopty5, "<font color=#FF7F50>", string.Empty);
-			string whoopty7 = Regex.Replace(whoopty6, "<font color=#0000FF>", string.Empty);
-			string whoopty8 = Regex.Replace(whoopty7, "--", string.Empty);
-			string whoopty9 = Regex.Replace(whoopty8, "</font>", string.Empty);
-			string whoopty10 = Regex.Replace(whoopty9, "��", string.Empty);
-			string whoopty11 = Regex.Replace(whoopty10, "\u0081Ë", "-");
-			string whoopty12 = Regex.Replace (whoopty11, "<br>", "?");
-			string whoopty13 = Regex.Replace (whoopty12, "<hr color=#CCCCCC>", "$");
+			flattened = Regex.Replace(flattened, "<font color=#FF0000>", string.Empty);
+			flattened = Regex.Replace(flattened, "<font color=#FF00FF>", string.Empty);
+			flattened = Regex.Replace(flattened, "<font color=#00FF00>\u0091", string.Empty);
+			flattened = Regex.Replace(flattened, "<font color=#FF7F50>", string.Empty);
+			flattened = Regex.Replace(flattened, "<font color=#0000FF>", string.Empty);
+			flattened = Regex.Replace(flattened, "--", string.Empty);
+			flattened = Regex.Replace(flattened, "</font>", string.Empty);
+			flattened = Regex.Replace(flattened, "��", string.Empty);
+			flattened = Regex.Replace(flattened, "\u0081Ë", "-");
+			flattened = Regex.Replace(flattened, "<br>", "?");
+			flattened = Regex.Replace(flattened, "<hr color=#CCCCCC>", "$");
 
-			return whoopty13;
+			return flattened;
 		}
 
 		public void old_getRawData(string school, string placeF, string placeT, string whattime, string depart){
 			string output = string.Empty;
 			string url = "http://www.oitakotsu.co.jp/i/apu/apu_disp.php";
-			NameValueCollection readyalign = new NameValueCollection () {
+			NameValueCollection form = new NameValueCollection () {
 				{"dow", school},
 				{"apu_dep", placeF},
 				{"apu_arv", placeT},
@@ -83,37 +82,34 @@ namespace ProjectJigoku
 				{"submit", "%8E%9E%8D%8F%95%5C%82%F0%95%5C%8E%A6"}
 			};
 			using (WebClient downloader = new WebClient()) {
-				output = System.Text.Encoding.UTF7.GetString (downloader.UploadValues (url, readyalign));
+				output = System.Text.Encoding.UTF7.GetString (downloader.UploadValues (url, form));
 			}
-			string knife = output;
-			string garbaman = garbageTagTrimmer (knife);
-			int lastline = garbaman.LastIndexOf ("<hr color=#CCCCCC>");
+			string flattened = garbageTagTrimmer (output);
+			int lastline = flattened.LastIndexOf ("<hr color=#CCCCCC>");
 			if (lastline > 0) {
-				knife = garbaman.Substring (0, lastline);
+				output = flattened.Substring (0, lastline);
 			}
-			string[] knifeSharpening = garbaman.Split ('$');
-			string[] stopGroup = (knifeSharpening.Length > 1 ? knifeSharpening [1] : string.Empty).Split('?');
-			List<string> stopGroup2 = System.Linq.Enumerable.ToList (stopGroup); // cast string[] to List<string>
-			stopGroup2.RemoveAt (stopGroup2.Count - 1);
-			string regexPP1 = Regex.Replace (placeF, @"[\d-]", "");
-			string regexPP2 = Regex.Replace (placeT, @"[\d-]", "");
-			basicData.Add(Regex.Replace (regexPP1, "_", ""));
-			basicData.Add(Regex.Replace (regexPP2, "_", ""));
+			string[] sections = flattened.Split ('$');
+			string[] rows = (sections.Length > 1 ? sections [1] : string.Empty).Split('?');
+			List<string> rowList = System.Linq.Enumerable.ToList (rows);
+			rowList.RemoveAt (rowList.Count - 1);
+			string fromStop = Regex.Replace (placeF, @"[\d-]", "");
+			string toStop = Regex.Replace (placeT, @"[\d-]", "");
+			basicData.Add(Regex.Replace (fromStop, "_", ""));
+			basicData.Add(Regex.Replace (toStop, "_", ""));
 			if (school == "w") {
 				basicData.Add ("登");
 			} else {
 				basicData.Add ("休");
 			}
 			List<busprop> formation = new List<busprop> ();
-			foreach (string loader135 in stopGroup2) {
-				string[] crumbs = loader135.Split ('-');
-				string finance = crumbs [1];
-				string Tinance = crumbs [2];
-				formation.Add (new busprop (){ BusLine = crumbs [0], fromWhen = finance, toWhen = Tinance });
+			foreach (string row in rowList) {
+				string[] fields = row.Split ('-');
+				formation.Add (new busprop (){ BusLine = fields [0], fromWhen = fields [1], toWhen = fields [2] });
 				List<string> formatData = new List<string> ();
 				foreach (busprop obj in formation) {
-					int houseSwap = Convert.ToInt32(Regex.Replace(obj.BusLine, @"[^0-9]", string.Empty));
-					formatData.Add (string.Format ("ルート {0} | {1} から {2} に到着",houseSwap.ToString(),obj.fromWhen,obj.toWhen));
+					int routeNumber = Convert.ToInt32(Regex.Replace(obj.BusLine, @"[^0-9]", string.Empty));
+					formatData.Add (string.Format ("ルート {0} | {1} から {2} に到着",routeNumber.ToString(),obj.fromWhen,obj.toWhen));
 				}
 				dataListing = formatData;
 			}
@@ -126,7 +122,7 @@ namespace ProjectJigoku
 		public void getRawData(string school, string placeF, string placeT, string whattime, string depart){
 			string output = string.Empty;
 			string url = "http://www.oitakotsu.co.jp/i/apu/apu_disp.php";
-			NameValueCollection readyalign = new NameValueCollection () {
+			NameValueCollection form = new NameValueCollection () {
 				{"dow", school},
 				{"apu_dep", placeF},
 				{"apu_arv", placeT},
@@ -135,35 +131,32 @@ namespace ProjectJigoku
 				{"submit", "%8E%9E%8D%8F%95%5C%82%F0%95%5C%8E%A6"}
 			};
 			using (WebClient downloader = new WebClient()) {
-				output = System.Text.Encoding.UTF7.GetString (downloader.UploadValues (url, readyalign));
+				output = System.Text.Encoding.UTF7.GetString (downloader.UploadValues (url, form));
 			}
-			string knife = garbageTagTrimmer (output);
-			int lastline = knife.LastIndexOf ("<hr color=#CCCCCC>");
+			string flattened = garbageTagTrimmer (output);
+			int lastline = flattened.LastIndexOf ("<hr color=#CCCCCC>");
 			if (lastline > 0) {
-				output = knife.Substring (0, lastline);
+				output = flattened.Substring (0, lastline);
 			}
-			string[] knifeSharpening = knife.Split ('$');
-			string[] stopGroup = (knifeSharpening.Length > 1 ? knifeSharpening [1] : string.Empty).Split('?');
-			List<string> stopGroup2 = System.Linq.Enumerable.ToList (stopGroup); // cast string[] to List<string>
+			string[] sections = flattened.Split ('$');
+			string[] rows = (sections.Length > 1 ? sections [1] : string.Empty).Split('?');
+			List<string> rowList = System.Linq.Enumerable.ToList (rows);
 			// Drops the last "?" piece, which follows the final row.
-			stopGroup2.RemoveAt (stopGroup2.Count - 1);
+			rowList.RemoveAt (rowList.Count - 1);
 			// Turns a display name such as "2_別府駅前" into "別府駅前".
-			string regexPP1 = Regex.Replace (placeF, @"[\d-]", "");
-			string regexPP2 = Regex.Replace (placeT, @"[\d-]", "");
-			basicData.Add(Regex.Replace (regexPP1, "_", "")); 
-			basicData.Add(Regex.Replace (regexPP2, "_", ""));
+			string fromStop = Regex.Replace (placeF, @"[\d-]", "");
+			string toStop = Regex.Replace (placeT, @"[\d-]", "");
+			basicData.Add(Regex.Replace (fromStop, "_", "")); 
+			basicData.Add(Regex.Replace (toStop, "_", ""));
 			if (school == "w") {
 				basicData.Add ("登");
 			} else {
 				basicData.Add ("休");
 			}
-			foreach (string item in stopGroup2) {
+			foreach (string item in rowList) {
 				// Each row needs at least three "-" fields, or the indexing below throws.
-				string[] crumbs = item.Split ('-');
-				string busWho = crumbs [0];
-				string finance = crumbs [1];
-				string Tinance = crumbs [2];
-				finalFormation.Add(new busprop(){BusLine = busWho, fromWhen = finance, toWhen = Tinance});
+				string[] fields = item.Split ('-');
+				finalFormation.Add(new busprop(){BusLine = fields [0], fromWhen = fields [1], toWhen = fields [2]});
 			}
 		}
 	}
