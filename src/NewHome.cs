@@ -41,8 +41,7 @@ namespace ProjectJigoku
 			Dictionary<int,string> dow = new Dictionary<int, string>();
 			dow.Add(0,"w");
 			dow.Add(1,"h");
-			string output = dow [input];
-			return output;
+			return dow [input];
 		}
 
 		/// <summary>
@@ -98,8 +97,7 @@ namespace ProjectJigoku
 			apu_n.Add(42,"46_森交差点");
 			apu_n.Add(43,"44_ＡＰハウス前");
 			apu_n.Add(44,"45_立命館アジア太平洋大学");
-			string output = apu_n [input];
-			return output;
+			return apu_n [input];
 		}
 
 		/// <summary>
@@ -127,8 +125,7 @@ namespace ProjectJigoku
 			apu_time.Add(17,"22");
 			apu_time.Add(18,"23");
 			apu_time.Add(19,"24");
-			string output = apu_time[input];
-			return output;
+			return apu_time [input];
 		}
 
 		/// <summary>
@@ -139,8 +136,7 @@ namespace ProjectJigoku
 			Dictionary<int,string> apu_dist = new Dictionary<int, string>();
 			apu_dist.Add(0,"a");
 			apu_dist.Add(1,"b");
-			string output = apu_dist[input];
-			return output;
+			return apu_dist [input];
 		}
 	}
 
@@ -169,7 +165,7 @@ namespace ProjectJigoku
 
 		DateTime fromTime;
 		DateTime toTime;
-		TimeSpan deleter;
+		TimeSpan travelTime;
 		string derivePfrom;
 		string derivePto;
 		string route;
@@ -208,7 +204,7 @@ namespace ProjectJigoku
 
 			// The form is hidden until the header is tapped.
 			selector.Visibility = ViewStates.Gone;
-			title.Click += showDia;
+			title.Click += showForm;
 
 			schooldaySpin = FindViewById <Spinner> (Resource.Id.schoolday);
 			placefromSpin = FindViewById <Spinner> (Resource.Id.placefrom);
@@ -244,7 +240,7 @@ namespace ProjectJigoku
 		/// Empties the shared result list before reopening the form. getRawData only appends, so
 		/// without this a new search would add to the old rows.
 		/// </summary>
-		void showDia(object sender, EventArgs e){
+		void showForm(object sender, EventArgs e){
 			netclass netclass = new netclass();
 			if(netclass.returnFF().Count != 0){
 				netclass.deleter();
@@ -267,17 +263,17 @@ namespace ProjectJigoku
 		/// </summary>
 		void textOperator(){
 			netclass netclass = new netclass ();
-			textfrom.Text = netclass.returnBD()[0] as string;
-			textto.Text = netclass.returnBD()[1] as string;
+			textfrom.Text = netclass.returnBD()[0];
+			textto.Text = netclass.returnBD()[1];
 			texttime.Text = string.Format("{0}時~", timeSelector);
-			string unp = string.Empty;
+			string timeType = string.Empty;
 			if (optionSelector == "a"){
-				unp = "から出発";
+				timeType = "から出発";
 			}else{
-				unp = "に到着";		
+				timeType = "に到着";		
 			}
-			texttimetype.Text = unp;
-			textdaytype.Text = netclass.returnBD()[2] as string;
+			texttimetype.Text = timeType;
+			textdaytype.Text = netclass.returnBD()[2];
 			netclass.returnBD().Clear();
 			selector.Visibility = ViewStates.Gone;
 			madeT.Visibility = ViewStates.Visible;
@@ -291,34 +287,32 @@ namespace ProjectJigoku
 		protected void OnListItemClick(object sender, Android.Widget.AdapterView.ItemClickEventArgs e){
 			DateTime currentTime = DateTime.Now;
 			netclass obj = new netclass();
-			var conv = obj.returnFF()[e.Position];
-			this.fromTime = Convert.ToDateTime(string.Format("{0}:00",Convert.ToString(conv.Item2)));
-			this.toTime = Convert.ToDateTime(string.Format("{0}:00",Convert.ToString(conv.Item3)));
-			this.deleter = toTime - fromTime;
+			var row = obj.returnFF()[e.Position];
+			this.fromTime = Convert.ToDateTime(string.Format("{0}:00",row.Item2));
+			this.toTime = Convert.ToDateTime(string.Format("{0}:00",row.Item3));
+			this.travelTime = toTime - fromTime;
 
 			derivePfrom = textfrom.Text;
 			derivePto = textto.Text;
-			route = conv.Item1;
-			// A departure already past today is offered for tomorrow through adder; otherwise
-			// adder2 books it for today.
+			route = row.Item1;
+			// A departure already past today is offered for tomorrow through addTomorrow; otherwise
+			// addToday books it for today.
 			if (fromTime < currentTime){
-				string adviceBox = string.Format("ルート: {0} \n出発地: {1} \n出発時間: {2} \n到着地: {3} \n到着時間: {4} \n通勤時間: {5}分 \n明日に要約しますのでよろしいですか？", conv.Item1, derivePfrom , fromTime.ToShortTimeString(), derivePto , toTime.ToShortTimeString(), deleter.TotalMinutes);
+				string message = string.Format("ルート: {0} \n出発地: {1} \n出発時間: {2} \n到着地: {3} \n到着時間: {4} \n通勤時間: {5}分 \n明日に要約しますのでよろしいですか？", row.Item1, derivePfrom , fromTime.ToShortTimeString(), derivePto , toTime.ToShortTimeString(), travelTime.TotalMinutes);
 
-				var pharm2 = new AlertDialog.Builder(this);
-				var alert2 = pharm2.Create();
-				alert2.SetTitle("Alert Information");
-				alert2.SetMessage(adviceBox);
-				alert2.SetButton("設定", adder);
-				alert2.SetButton2("キャンセル",(s,ev)=>{return;});
-				alert2.Show();
-			}else{
-				string adviceBox = string.Format("ルート: {0} \n出発地: {1} \n出発時間: {2} \n到着地: {3} \n到着時間: {4} \n通勤時間: {5}分 \nよろしいですか？", conv.Item1, derivePfrom , fromTime.ToShortTimeString(), derivePto , toTime.ToShortTimeString(), deleter.TotalMinutes);
-
-				var pharm = new AlertDialog.Builder(this);
-				var alert = pharm.Create();
+				var alert = new AlertDialog.Builder(this).Create();
 				alert.SetTitle("Alert Information");
-				alert.SetMessage(adviceBox);
-				alert.SetButton("設定", adder2);
+				alert.SetMessage(message);
+				alert.SetButton("設定", addTomorrow);
+				alert.SetButton2("キャンセル",(s,ev)=>{return;});
+				alert.Show();
+			}else{
+				string message = string.Format("ルート: {0} \n出発地: {1} \n出発時間: {2} \n到着地: {3} \n到着時間: {4} \n通勤時間: {5}分 \nよろしいですか？", row.Item1, derivePfrom , fromTime.ToShortTimeString(), derivePto , toTime.ToShortTimeString(), travelTime.TotalMinutes);
+
+				var alert = new AlertDialog.Builder(this).Create();
+				alert.SetTitle("Alert Information");
+				alert.SetMessage(message);
+				alert.SetButton("設定", addToday);
 				alert.SetButton2("キャンセル",(s,ev)=>{return;});
 				alert.Show();
 			}
@@ -329,27 +323,27 @@ namespace ProjectJigoku
 		/// IgetTime implementation, here the tomorrow variant. The insert runs on the UI thread and
 		/// needs calendar write permission.
 		/// </summary>
-		public void adder(object sender, DialogClickEventArgs e){
-			IgetTime ctd = new getTimeTomorrowClass();
+		public void addTomorrow(object sender, DialogClickEventArgs e){
+			IgetTime eventTime = new getTimeTomorrowClass();
 			ContentValues addedInfo = new Android.Content.ContentValues();
 			addedInfo.Put ("calendar_id", 1);
 			addedInfo.Put ("title", string.Format("ルート{0} | {1}から{2}まで", route, derivePfrom, derivePto));
-			addedInfo.Put ("description", string.Format("通勤時間: {0}分", deleter.TotalMinutes.ToString()));
-			addedInfo.Put ("dtstart", ctd.GetDateTimeMS(fromTime));
-			addedInfo.Put ("dtend", ctd.GetDateTimeMS(toTime));
+			addedInfo.Put ("description", string.Format("通勤時間: {0}分", travelTime.TotalMinutes));
+			addedInfo.Put ("dtstart", eventTime.GetDateTimeMS(fromTime));
+			addedInfo.Put ("dtend", eventTime.GetDateTimeMS(toTime));
 			addedInfo.Put ("eventTimezone", "Asia/Tokyo");
 			this.ContentResolver.Insert (Android.Provider.CalendarContract.Events.ContentUri, addedInfo);
 			Toast.MakeText(this, "カレンダーに追加しました。", ToastLength.Short).Show();
 		}
 	
-		public void adder2(object sender, DialogClickEventArgs e){
-			IgetTime ctd = new getTimeClass();
+		public void addToday(object sender, DialogClickEventArgs e){
+			IgetTime eventTime = new getTimeClass();
 			ContentValues addedInfo = new Android.Content.ContentValues();
 			addedInfo.Put ("calendar_id", 1);
 			addedInfo.Put ("title", string.Format("ルート{0} | {1}から{2}まで", route, derivePfrom, derivePto));
-			addedInfo.Put ("description", string.Format("通勤時間: {0}分", deleter.TotalMinutes.ToString()));
-			addedInfo.Put ("dtstart", ctd.GetDateTimeMS(fromTime));
-			addedInfo.Put ("dtend", ctd.GetDateTimeMS(toTime));
+			addedInfo.Put ("description", string.Format("通勤時間: {0}分", travelTime.TotalMinutes));
+			addedInfo.Put ("dtstart", eventTime.GetDateTimeMS(fromTime));
+			addedInfo.Put ("dtend", eventTime.GetDateTimeMS(toTime));
 			addedInfo.Put ("eventTimezone", "Asia/Tokyo");
 			this.ContentResolver.Insert (Android.Provider.CalendarContract.Events.ContentUri, addedInfo);
 			Toast.MakeText(this, "カレンダーに追加しました。", ToastLength.Short).Show();
